@@ -118,14 +118,11 @@ namespace DalviTra
         public static Brush StringToBrush(string color) => (Brush)new BrushConverter().ConvertFromString(color);
     }
 
+    /// <summary>The editor raises these while a shape is dragged on the slide.</summary>
     public static class CustomDragDropHelper
     {
         public static event EventHandler StaticBeginDrag;
         public static event EventHandler StaticFinishDrag;
-
-        public static void BeginDrag(object sender) => StaticBeginDrag?.Invoke(sender, EventArgs.Empty);
-
-        public static void FinishDrag(object sender) => StaticFinishDrag?.Invoke(sender, EventArgs.Empty);
     }
 
     public enum PageType { EDITOR_PAGE }
