@@ -11,7 +11,7 @@ using Xunit;
 namespace Module.Shape.Poem.Tests;
 
 /// <summary>Starts the poem server stand-in once, on a free loopback port, and points DALVITRA_API at it.</summary>
-public static class Server
+internal static class Server
 {
     private static readonly Lazy<string> address = new(() =>
     {
@@ -25,6 +25,16 @@ public static class Server
     });
 
     public static string Address => address.Value;
+
+    /// <summary>Opens the preview of the poem with that id and waits for its first tab.</summary>
+    public static AncientPoemsDetailVM Preview(int id)
+    {
+        var preview = AncientPoemsDetailVM.Instance;
+        preview.Check1 = false;
+        preview.Show(new PoemPageData { id = id });
+        Until(() => preview.Check1);
+        return preview;
+    }
 
     public static void Until(Func<bool> condition)
     {
@@ -44,11 +54,7 @@ public class JobTests
     [Fact]
     public void PreviewFillsEachTabAndInsertsItsTextAsAShape()
     {
-        var preview = AncientPoemsDetailVM.Instance;
-        preview.Check1 = false;
-
-        preview.Show(new PoemPageData { id = 1 });
-        Server.Until(() => preview.Check1);
+        var preview = Server.Preview(1);
 
         Assert.Equal("静夜思", preview.PoemDetail.title);
         Assert.Equal("李白客居他乡，秋夜望月，写下这首思乡小诗。", preview.Content);
@@ -69,10 +75,7 @@ public class JobTests
     [Fact]
     public void PreviewOfAPoemWithoutRemarksShowsTheNoneYetNote()
     {
-        var preview = AncientPoemsDetailVM.Instance;
-        preview.Check1 = false;
-        preview.Show(new PoemPageData { id = 5 });
-        Server.Until(() => preview.Check1);
+        var preview = Server.Preview(5);
 
         preview.Check3 = true;
 
@@ -126,10 +129,7 @@ public class ErrorPathTests
     [Fact]
     public void AnUnknownPoemLeavesThePreviewAsItWas()
     {
-        var preview = AncientPoemsDetailVM.Instance;
-        preview.Check1 = false;
-        preview.Show(new PoemPageData { id = 3 });
-        Server.Until(() => preview.Check1);
+        var preview = Server.Preview(3);
         var shown = (preview.PoemDetail, preview.Content);
 
         preview.Show(new PoemPageData { id = 999 });
