@@ -42,21 +42,11 @@ public class PoemServer
 
     public static PoemServer Start(string address) => new(address.TrimEnd('/') + "/");
 
-    public void Stop() => listener.Close();
-
     private async Task Serve()
     {
-        while (listener.IsListening)
+        while (true)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = await listener.GetContextAsync();
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
+            var context = await listener.GetContextAsync();
             _ = Task.Run(() => Answer(context));
         }
     }
