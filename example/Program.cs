@@ -1,6 +1,7 @@
 // The editor's part and no more: loads the poem module through MEF, then shows the poem library,
 // the current slide and the poem shape's attribute view in one window.
 using System;
+using System.Collections.Specialized;
 using System.ComponentModel.Composition.Hosting;
 using System.Windows;
 using System.Windows.Controls;
@@ -30,7 +31,11 @@ namespace Example
             attributeView.Visibility = Visibility.Collapsed;
             DockPanel.SetDock(attributeView, Dock.Right);
             var slide = new Grid { Width = PrepareGlobalParams.CurrentPresentation.width, Height = PrepareGlobalParams.CurrentPresentation.GetHeight() };
-            ShapesEditParams.PrepareEditorVM.ShapeVMList.CollectionChanged += (s, e) => ShowSlide(slide, attributeView);
+            ShapesEditParams.PrepareEditorVM.ShapeVMList.CollectionChanged += (s, e) =>
+            {
+                if (e.Action == NotifyCollectionChangedAction.Reset) slide.Children.Clear();
+                foreach (IShapeBaseVM shapeVM in e.NewItems ?? new IShapeBaseVM[0]) slide.Children.Add(ShapeView(shapeVM, attributeView));
+            };
 
             var layout = new DockPanel();
             layout.Children.Add(solutionView);
@@ -41,23 +46,19 @@ namespace Example
             new Application().Run(window);
         }
 
-        /// <summary>Each shape view model of the current slide in its manager's view; a click selects it and opens its attributes.</summary>
-        private static void ShowSlide(Grid slide, UIElement attributeView)
+        /// <summary>The shape view model in its manager's view; a click selects it and opens its attributes.</summary>
+        private static UIElement ShapeView(IShapeBaseVM shapeVM, UIElement attributeView)
         {
-            slide.Children.Clear();
-            foreach (var shapeVM in ShapesEditParams.PrepareEditorVM.ShapeVMList)
+            var manager = ShapesEditParams.ShapeManagers[shapeVM.Shape.type];
+            var view = manager.CreateShapeView();
+            view.DataContext = shapeVM;
+            view.PreviewMouseLeftButtonDown += (s, e) =>
             {
-                var manager = ShapesEditParams.ShapeManagers[shapeVM.Shape.type];
-                var view = manager.CreateShapeView();
-                view.DataContext = shapeVM;
-                view.PreviewMouseLeftButtonDown += (s, e) =>
-                {
-                    SelectShapeVMManager.Select(shapeVM);
-                    (manager as IShapeAttribute)?.ShowAttribute();
-                    attributeView.Visibility = Visibility.Visible;
-                };
-                slide.Children.Add(view);
-            }
+                SelectShapeVMManager.Select(shapeVM);
+                (manager as IShapeAttribute)?.ShowAttribute();
+                attributeView.Visibility = Visibility.Visible;
+            };
+            return view;
         }
     }
 }

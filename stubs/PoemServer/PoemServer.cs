@@ -70,17 +70,18 @@ public class PoemServer
         {
             var body = JsonNode.Parse(context.Request.InputStream)!.AsObject();
             int Number(string name) => body[name]?.GetValue<int>() ?? 0;
+            int dynastyId = Number("dynasty_id"), authorId = Number("author_id"), page = Number("page"), type = Number("type");
             answer = path switch
             {
                 "poem/filters" => Ok(new { dynasty_list = data.dynasties }),
                 "poem/authors" => Page(data.authors
-                    .Where(a => Number("dynasty_id") == 0 || a.dynasty_id == Number("dynasty_id"))
-                    .Select(a => new { a.id, a.name }), Number("page")),
-                "poem/list" => Page(FindPoems((string?)body["keyword"] ?? "", Number("dynasty_id"), Number("author_id")), Number("page")),
+                    .Where(a => dynastyId == 0 || a.dynasty_id == dynastyId)
+                    .Select(a => new { a.id, a.name }), page),
+                "poem/list" => Page(FindPoems((string?)body["keyword"] ?? "", dynastyId, authorId), page),
                 "poem/detail" => Detail(Number("id"), files),
                 "poem/background/types" => Ok(data.background_types),
                 "poem/background/pictures" => Ok(data.pictures
-                    .Where(p => Number("type") == 0 || p.type == Number("type"))
+                    .Where(p => type == 0 || p.type == type)
                     .Select(p => new { url = files + p.file })),
                 _ => new { code = 404, msg = "no such path: " + path },
             };
