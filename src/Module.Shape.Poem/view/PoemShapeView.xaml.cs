@@ -13,8 +13,16 @@ namespace DalviTra
         public PoemShapeView()
         {
             InitializeComponent();
-            CustomDragDropHelper.StaticBeginDrag += CustomDragDropHelper_StaticBeginDrag;
-            CustomDragDropHelper.StaticFinishDrag += CustomDragDropHelper_StaticFinishDrag;
+            Loaded += (s, e) =>
+            {
+                CustomDragDropHelper.StaticBeginDrag += CustomDragDropHelper_StaticBeginDrag;
+                CustomDragDropHelper.StaticFinishDrag += CustomDragDropHelper_StaticFinishDrag;
+            };
+            Unloaded += (s, e) =>
+            {
+                CustomDragDropHelper.StaticBeginDrag -= CustomDragDropHelper_StaticBeginDrag;
+                CustomDragDropHelper.StaticFinishDrag -= CustomDragDropHelper_StaticFinishDrag;
+            };
         }
 
         private void CustomDragDropHelper_StaticFinishDrag(object sender, EventArgs e)
