@@ -50,7 +50,7 @@ namespace DalviTra
                 if (SelectShapeVMManager.CurrentSelectShapeVMs != null && SelectShapeVMManager.CurrentSelectShapeVMs.Count != 0 && IfShow)
                 {
                     PoemShapeVM poemShapeVM = SelectShapeVMManager.CurrentSelectShapeVMs[0] as PoemShapeVM;
-                    poemShapeVM.PoemExtData.BackgroundImage = value;
+                    if (poemShapeVM != null) poemShapeVM.PoemExtData.BackgroundImage = value;
                 }
                 RaisePropertyChanged("BackgroundImage");
             }
@@ -138,6 +138,7 @@ namespace DalviTra
             }
             set
             {
+                if (poemVM == null) return;
                 poemVM.PoemExtData.BackgroundImage = "";
                 poemVM.PoemExtData.BackgroundColor = value;
                 poemVM.PoemExtData.BackgroundWidth = 0;
@@ -356,7 +357,7 @@ namespace DalviTra
             if (SelectShapeVMManager.CurrentSelectShapeVMs != null && SelectShapeVMManager.CurrentSelectShapeVMs.Count != 0)
             {
                 poemVM = SelectShapeVMManager.CurrentSelectShapeVMs[0] as PoemShapeVM;
-                SelectedBackgroundStretch = poemVM.PoemExtData.SelectedBackgroundStretch;
+                if (poemVM != null) SelectedBackgroundStretch = poemVM.PoemExtData.SelectedBackgroundStretch;
             }
             else
             {
