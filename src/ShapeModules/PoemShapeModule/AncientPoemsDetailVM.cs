@@ -195,7 +195,7 @@ namespace DalviTra
             {
                 return _inAncientPoemsCommand ?? (_inAncientPoemsCommand = new RelayCommand(() =>
                 {
-                    if (AncientPoemsDialogVM.Instance.isLoading) return;
+                    if (AncientPoemsDialogVM.Instance.isLoading || PoemDetail == null) return;
                     AncientPoemsDialogVM.Instance.isLoading = true;
                     AncientPoemsDialogVM.Instance.CreatePoemShape(PoemDetail);
                 }));
@@ -231,7 +231,7 @@ namespace DalviTra
             {
                 return _copyContentTextCommand ?? (_copyContentTextCommand = new RelayCommand(() =>
                 {
-                    Clipboard.SetText(Content);
+                    Clipboard.SetText(Content ?? string.Empty);
                     TipManager.Tips("已复制到剪贴板");
                 }));
             }
