@@ -34,7 +34,9 @@ namespace Example
             ShapesEditParams.PrepareEditorVM.ShapeVMList.CollectionChanged += (s, e) =>
             {
                 if (e.Action == NotifyCollectionChangedAction.Reset) slide.Children.Clear();
-                foreach (IShapeBaseVM shapeVM in e.NewItems ?? new IShapeBaseVM[0]) slide.Children.Add(ShapeView(shapeVM, attributeView));
+                if (e.OldItems != null) slide.Children.RemoveRange(e.OldStartingIndex, e.OldItems.Count);
+                var index = e.NewStartingIndex;
+                foreach (IShapeBaseVM shapeVM in e.NewItems ?? new IShapeBaseVM[0]) slide.Children.Insert(index++, ShapeView(shapeVM, attributeView));
             };
 
             var layout = new DockPanel();
