@@ -28,7 +28,7 @@ namespace DalviTra
         public List<string> GetUsedResources(Shape shape)
         {
             List<string> usedImages = new List<string>();
-            PoemExtStyle ext = (PoemExtStyle)(object)shape.extensionStyle;
+            PoemExtStyle ext = (PoemExtStyle)shape.extensionStyle;
             if (!string.IsNullOrEmpty(ext.BackgroundImage))
             {
                 usedImages.Add(ext.BackgroundImage);
@@ -70,7 +70,7 @@ namespace DalviTra
 
         public void ShowAttribute(string type = null)
         {
-            (EditorInstance<PoemEditorVM>.Instance as EditorPage).Show();
+            EditorInstance<PoemEditorVM>.Instance.Show();
         }
 
         public static Shape GetPoemShape(PoemExtStyle ext)

@@ -274,7 +274,7 @@ namespace DalviTra
             {
                 if (searchButton == null)
                 {
-                    searchButton = new RelayCommand(new Action(PoemSearch));
+                    searchButton = new RelayCommand(PoemSearch);
                 }
 
                 return searchButton;

@@ -10,7 +10,7 @@ namespace DalviTra
 {
     public class PoemShapeVM:ShapeBaseVM
     {
-        public PoemExtStyle PoemExtData => (Shape?.extensionStyle as PoemExtStyle);
+        public PoemExtStyle PoemExtData => Shape?.extensionStyle as PoemExtStyle;
 
         public PoemShapeVM()
         {
