@@ -76,9 +76,9 @@ namespace DalviTra
         public static Shape GetPoemShape(PoemExtStyle ext)
         {
             Shape poemShape = Shape.BlankShape(ShapeType.POEM);
-            var x = PrepareGlobalParams.CurrentPresentation.width;
-            var y = PrepareGlobalParams.CurrentPresentation.GetHeight();
-            poemShape.shapeStyle.SetRect(x / -2, y / -2, x, y);
+            var width = PrepareGlobalParams.CurrentPresentation.width;
+            var height = PrepareGlobalParams.CurrentPresentation.GetHeight();
+            poemShape.shapeStyle.SetRect(width / -2, height / -2, width, height);
             poemShape.extensionStyle = ext;
             poemShape.shapeStyle.IsLock = true;
             return poemShape;

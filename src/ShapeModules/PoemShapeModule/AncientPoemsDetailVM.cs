@@ -153,14 +153,14 @@ namespace DalviTra
             }
         }
 
-        private bool _chekc4;
+        private bool _check4;
 
         public bool Check4
         {
-            get { return _chekc4; }
+            get { return _check4; }
             set
             {
-                _chekc4 = value;
+                _check4 = value;
                 if (value)
                 {
                     StatusText = string.Empty;

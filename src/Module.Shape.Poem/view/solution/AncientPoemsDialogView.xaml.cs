@@ -63,12 +63,12 @@ namespace DalviTra
             get
             {
                 bool result = false;
-                double var = this.scrollViewer.VerticalOffset;  //获取当前滚动条位置（滚动距离）
-                double mvr = this.scrollViewer.ViewportHeight;  //可视化范围
-                double ecr = this.scrollViewer.ExtentHeight;    //可滚动范围
-                if (var != 0)
+                double verticalOffset = this.scrollViewer.VerticalOffset;  //获取当前滚动条位置（滚动距离）
+                double viewportHeight = this.scrollViewer.ViewportHeight;  //可视化范围
+                double extentHeight = this.scrollViewer.ExtentHeight;    //可滚动范围
+                if (verticalOffset != 0)
                 {
-                    if (var + mvr == ecr) result = true;
+                    if (verticalOffset + viewportHeight == extentHeight) result = true;
                     else result = false;
                 }
                 else result = false;
